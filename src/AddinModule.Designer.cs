@@ -52,6 +52,7 @@ namespace IReadIt
             //             
             this.adxOutlookAppEvents1.InspectorActivate += new AddinExpress.MSO.ADXOlInspector_EventHandler(this.adxOutlookAppEvents1_InspectorActivate);
             this.adxOutlookAppEvents1.ExplorerSelectionChange += new AddinExpress.MSO.ADXOlExplorer_EventHandler(this.adxOutlookAppEvents1_ExplorerSelectionChange);
+            this.adxOutlookAppEvents1.ItemContextMenuDisplay += new AddinExpress.MSO.ADXOlItemContextMenu_EventHandler(this.adxOutlookAppEvents1_ItemContextMenuDisplay);
 
             // 
             // adxRibbonTabInsp
