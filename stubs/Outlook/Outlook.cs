@@ -173,9 +173,7 @@ namespace Microsoft.Office.Interop.Outlook
             return new MailItem(application)
             {
                 To = SenderName + " <" + SenderEmailAddress + ">",
-                Subject = "RE: " + Subject,
-                MessageClass = "IPM.Note",
-                SendUsingAccount = SendUsingAccount
+                Subject = "RE: " + Subject
             };
         }
 
