@@ -25,7 +25,6 @@ namespace AddinExpress.MSO
 
     public interface IRibbonControl
     {
-        string Id { get; }
     }
 
     public abstract class ADXAddinModule : Component
