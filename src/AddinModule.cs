@@ -492,10 +492,10 @@ namespace IReadIt
                             bool bExists = UserPropertyExists(mail.UserProperties);
                             UserProperty up = null;
 
-                            // With tag 1 the existing property is reused, so a resend overwrites
-                            // the stored time rather than adding a second property. With tag 0 and
-                            // no property present, a new one is added below.
-                            if (iTag == 1 && bExists)
+                            // An existing property is reused, so a resend overwrites the stored
+                            // time rather than adding a second property. With no property present,
+                            // a new one is added below.
+                            if (bExists)
                             {
                                 try
                                 {
