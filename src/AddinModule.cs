@@ -128,9 +128,9 @@ namespace IReadIt
                                 Marshal.ReleaseComObject(mail);
                                 mail = null;
                             }
-                            Marshal.ReleaseComObject(selItem);
-                            selItem = null;
                         }
+                        Marshal.ReleaseComObject(selItem);
+                        selItem = null;
                     }
                 }
                 Marshal.ReleaseComObject(selection);
