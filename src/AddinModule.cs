@@ -424,10 +424,13 @@ namespace IReadIt
                 catch
                 {
                 }
-                if (selection.Count > 0)
+                if (null != selection)
                 {
-                    //runs from TabMail or context menu
-                    SendAndUpdate(selection[1], itag);
+                    if (selection.Count > 0)
+                    {
+                        //runs from TabMail or context menu
+                        SendAndUpdate(selection[1], itag);
+                    }
                     Marshal.ReleaseComObject(selection);
                     selection = null;
                 }
