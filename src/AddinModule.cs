@@ -584,7 +584,6 @@ namespace IReadIt
         private string DateTimeStamp(DateTime today)
         {
             string strToday = today.ToString("r");
-            DateTime dt = DateTime.Parse(strToday);
             System.TimeZone zone = System.TimeZone.CurrentTimeZone;
             string strTZ = zone.GetUtcOffset(today).ToString();
             if (!strTZ.StartsWith("-"))
