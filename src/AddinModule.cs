@@ -300,8 +300,7 @@ namespace IReadIt
                 adxRibbonGroup2.Visible = true;
                 adxRibbonButtonContextExpl.Visible = true;
 
-                string blank = ReadReceiptBody(mail, true);
-                adxRibbonButtonInsp.SuperTip = blank;
+                adxRibbonButtonInsp.SuperTip = ReadReceiptBody(mail, true);
                 int newVsSent = 0;
 
                 string caption = "  Send RR";
