@@ -17,8 +17,8 @@ namespace IReadIt
     ProgId("IReadIt.AddinModule")]
     public partial class AddinModule : ADXAddinModule
     {
-        private static int iL = 32;
-        private static string sP = new string(' ', 3);
+        private static int iPreviewLength = 32;
+        private static string sIndent = new string(' ', 3);
         private static string userPropertyName = "RRsentOn";
         private int irrCounter = 0;
 
@@ -538,8 +538,8 @@ namespace IReadIt
         }
 
         /// <summary>
-        /// Builds the receipt text. With blnPreView set, each detail line is cut to iL (32)
-        /// characters plus "...". Since "   To: " takes 7 characters, a preview shows only the
+        /// Builds the receipt text. With blnPreView set, each detail line is cut to iPreviewLength
+        /// (32) characters plus "...". Since "   To: " takes 7 characters, a preview shows only the
         /// first 25 characters of the name. The sent body is never cut.
         /// </summary>
         private string ReadReceiptBody(_Outlook.MailItem mail, bool blnPreView)
@@ -548,24 +548,24 @@ namespace IReadIt
 
             strBody += "\nYour message";
 
-            string strTo = sP +"To: " + mail.ReceivedByName;
-		    if (strTo.Length > iL && blnPreView)
+            string strTo = sIndent +"To: " + mail.ReceivedByName;
+		    if (strTo.Length > iPreviewLength && blnPreView)
             {
-                strTo = strTo.Substring(0, iL) + "...";
+                strTo = strTo.Substring(0, iPreviewLength) + "...";
             }
             strBody += "\n" + "\n" + strTo;
 
-            string strSubj = sP + "Subject: " + mail.Subject;
-		    if (strSubj.Length > iL && blnPreView)
+            string strSubj = sIndent + "Subject: " + mail.Subject;
+		    if (strSubj.Length > iPreviewLength && blnPreView)
             {
-                strSubj = strSubj.Substring(0, iL) + "...";
+                strSubj = strSubj.Substring(0, iPreviewLength) + "...";
             }
 			strBody += "\n" + strSubj;
 
-		    string strSent = sP + "Sent: " + DateTimeStamp(mail.SentOn);
-		    if (strSent.Length > iL && blnPreView)
+		    string strSent = sIndent + "Sent: " + DateTimeStamp(mail.SentOn);
+		    if (strSent.Length > iPreviewLength && blnPreView)
             {
-                strSent = strSent.Substring(0, iL) + "...";
+                strSent = strSent.Substring(0, iPreviewLength) + "...";
             }
             strBody += "\n" + strSent;     
 
