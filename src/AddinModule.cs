@@ -250,7 +250,7 @@ namespace IReadIt
         /// Any one of the three boolean properties being true counts as incoming. A property that
         /// is missing or cannot be cast is treated as false.
         /// </summary>
-        private bool detectIngoing1(_Outlook.MailItem mail)
+        private bool detectIngoingByRecipientFlags(_Outlook.MailItem mail)
         {
             bool bIngoing = false;
             _Outlook.PropertyAccessor pa = mail.PropertyAccessor;
@@ -287,7 +287,7 @@ namespace IReadIt
         /// </summary>
         private void RefreshRR(MailItem mail)
         {
-            bool bIngoing = detectIngoing(mail) || detectIngoing1(mail);
+            bool bIngoing = detectIngoing(mail) || detectIngoingByRecipientFlags(mail);
             if ((mail.MessageClass.ToUpper() != "IPM.NOTE") || (false == bIngoing))
             {
                 adxRibbonGroup1.Visible = false;
